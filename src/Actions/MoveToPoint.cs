@@ -1,0 +1,28 @@
+using Entities;
+using UnityEngine;
+
+namespace AI.Actions
+{
+    public class MoveToRequestedPoint : _EntityAction_Move
+    {
+        protected override Vector2 GetDestination()
+        {
+            return Self._moveToDestination;
+        }
+
+        protected override float GetReachedDistance()
+        {
+            return 0.35f;
+        }
+
+        public override void OnStart()
+        {
+            base.OnStart();
+        }
+
+        protected override void OnSuccess()
+        {
+            Self.ReleaseRequestMoveToPoint();
+        }
+    }
+}

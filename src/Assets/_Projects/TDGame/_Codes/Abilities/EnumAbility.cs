@@ -1,0 +1,20 @@
+using Animancer;
+using Cards;
+using Data;
+using Entities;
+using UnityEngine;
+
+namespace Abilities
+{
+    public enum MinionIceState
+    {
+        Attack = 0,
+        Defend = 1
+    }
+
+    public enum AbilityInteractType
+    {
+        ReadOnly = 0,
+        Interact = 1,
+    }
+}

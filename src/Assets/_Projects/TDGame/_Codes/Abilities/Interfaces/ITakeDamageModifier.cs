@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Abilities {
+    public interface ITakeDamageModifier
+    {
+        public float OnTakeDamage(float damage, Transform damageSource);
+    }
+}

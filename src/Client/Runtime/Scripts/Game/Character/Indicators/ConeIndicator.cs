@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Indicators {
+    public abstract class ConeIndicator : Splat {
+    }
+}

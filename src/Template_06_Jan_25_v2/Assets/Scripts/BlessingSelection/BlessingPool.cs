@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Blesses
+{
+    public class BlessingPool
+    {
+    }   
+}

@@ -1,0 +1,28 @@
+using Cores;
+using Cysharp.Threading.Tasks;
+using EnhancedUI.EnhancedScroller;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+
+namespace Specials
+{
+    public class SpecialBuffView : EnhancedScrollerCellView
+    {
+        private SpecialBuff _buff;
+        
+        [SerializeField] private Image image;
+
+        public void Binding(SpecialBuff buff)
+        {
+            _buff = buff;
+            RefreshView();
+        }
+
+        private async void RefreshView()
+        {
+            var sprite = await Addressables.LoadAssetAsync<Sprite>(_buff.IconKey);
+            image.sprite = sprite;
+        }
+    }
+}

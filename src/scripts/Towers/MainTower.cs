@@ -1,0 +1,9 @@
+using Entities;
+
+namespace Towers
+{
+    public class MainTower : Entity
+    {
+
+    }
+}
