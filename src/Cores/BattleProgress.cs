@@ -420,7 +420,7 @@ namespace Cores
             // Remove all remaining monster
             foreach (var entity in Entities.Where(e => e.type == EntityType.Monster).ToList())
             {
-                entity.OnStartDeath(summonRewards: false);
+                entity.OnStartDeath(false);
             }
         }
 

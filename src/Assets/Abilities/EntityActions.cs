@@ -59,7 +59,7 @@ namespace Abilities
         public void Show()
         {
             self = SelectHandler.Main.SelectedEntity;
-            if (TDGame.Battle.DayTime == DayNightCycleState.Day)
+            if (TDGame.Battle.DayTime == DayTime.Day)
             {
                 if (self.type is EntityType.Tower or EntityType.Special or EntityType.Trap)
                 {

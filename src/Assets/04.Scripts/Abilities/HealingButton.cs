@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Entities;
 using Cores;
 using Maps;
-using UI;
-using VFX;
 using Spawns;
 
 namespace Abilities

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Cores;
-using Damages;
 using Entities;
 
 namespace Cards

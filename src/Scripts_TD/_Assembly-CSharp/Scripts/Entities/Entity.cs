@@ -401,7 +401,7 @@ namespace Entities
 			switch (attackable)
 			{
 				// 설정 없음 우선
-				case AttackableFilter.Auto:
+				case AttackableFilter.Default:
 					if (attackType == AttackType.Ranged || agentType == AgentType.Fly)
 					{
 						AttackableFilters.Add(IsGroundUnit);
@@ -1096,7 +1096,7 @@ namespace Entities
 
 		public Abilities.ITakeDamageModifier TakeDamageModifier { get; set; }
 		
-		public void TakeDamage(float damage, Transform source)
+		public void TakeDamage(float damage, Transform source = null)
 		{
 			if (TakeDamageModifier != null)
 				damage = TakeDamageModifier.OnTakeDamage(damage, source);

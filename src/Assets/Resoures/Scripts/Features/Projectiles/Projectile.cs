@@ -78,7 +78,7 @@ namespace Projectiles
 
                 if (IsCloseTarget())
                 {
-                    if (hitMethod == ProjectileHitMethod.Ray)
+                    if (hitMethod == ProjectileHitMethod.Distance)
                     {
                         OnHitTarget();
                     }

@@ -1,6 +1,5 @@
 namespace Specials
 {
-    using Entities.Towers;
 
     public class Special_Sale : SpecialBuff
     {

@@ -2,7 +2,6 @@ namespace Specials
 {
     using Effects;
     using Entities;
-    using Entities.Towers;
 
     public class Special_Speed : SpecialBuff
     {

@@ -1,6 +1,5 @@
 using Animancer;
 using Cards;
-using Data;
 using Entities;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Indicators;
-using Skills;
 using UnityEngine;
 using UnityEngine.UI;
 
