@@ -260,6 +260,7 @@ namespace Cores
                 _gold = value;
                 ScreenBattle.Main.UpdateGold();
                 CardPanel.Main.RecalculateUsable();
+                OnCurrencyChanged?.Invoke();
             }
         }
 

@@ -139,8 +139,11 @@ namespace Cores
             move.gameObject.SetActive(false);
             var recall = Button("recall", actions.transform);
             recall.gameObject.SetActive(false);
+            var heal = Button("heal", actions.transform);
+            heal.gameObject.SetActive(false);
             actions.Set("moveBtn", move.gameObject.AddComponent<MoveButton>().Set("button", move))
-                .Set("recallBtn", recall.gameObject.AddComponent<RecallButton>().Set("button", recall).Set("costView", Currency("recall_cost", recall.transform)));
+                .Set("recallBtn", recall.gameObject.AddComponent<RecallButton>().Set("button", recall).Set("costView", Currency("recall_cost", recall.transform)))
+                .Set("healingBtn", heal.gameObject.AddComponent<HealingButton>().Set("button", heal).Set("costView", Currency("heal_cost", heal.transform)));
         }
 
         private static void Blessings(Transform parent)

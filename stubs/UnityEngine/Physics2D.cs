@@ -130,6 +130,7 @@ namespace UnityEngine
 
         static void StepMouse()
         {
+            if (EventSystem.current) EventSystem.current.Poll();
             var overUI = EventSystem.current && EventSystem.current.IsPointerOverGameObject();
             var under = overUI ? null : Under(Input.mousePosition);
             if (under != hovered)

@@ -50,26 +50,28 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        GameObject pressed;
+        GameObject pressed, over;
 
         public static EventSystem current { get; set; }
 
         /// <summary>The UI object under the pointer, set by the host; null when the pointer is over the world.</summary>
         public GameObject pointerOverObject { get; set; }
 
-        public bool IsPointerOverGameObject() => pointerOverObject && pointerOverObject.activeInHierarchy;
+        /// <summary>What is under the pointer is read once a frame, before the frame's messages.</summary>
+        internal void Poll() => over = pointerOverObject && pointerOverObject.activeInHierarchy ? pointerOverObject : null;
+
+        public bool IsPointerOverGameObject() => over;
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = pointerOverObject });
+            if (over) raycastResults.Add(new RaycastResult { gameObject = over });
         }
 
         void OnEnable() => current = this;
 
         void Update()
         {
-            var over = IsPointerOverGameObject() ? pointerOverObject : null;
             if (Input.GetMouseButtonDown(0)) pressed = over;
             if (!Input.GetMouseButtonUp(0)) return;
             var button = over && over == pressed ? over.GetComponentInParent<Button>() : null;

@@ -13,6 +13,7 @@ namespace Abilities
 
         [SerializeField] MoveButton moveBtn;
         [SerializeField] RecallButton recallBtn;
+        [SerializeField] HealingButton healingBtn;
 
         public List<Transform> FocusUIs = new();
 
@@ -71,6 +72,8 @@ namespace Abilities
                 {
                     recallBtn.Show(self);
                     actions.Add(recallBtn);
+                    healingBtn.Show(self);
+                    actions.Add(healingBtn);
                 }
             }
 

@@ -12,6 +12,7 @@ namespace Spell
 
         public void UseIndicator(Indicator indicator)
         {
+            _detector = indicator.UsePoint(radius).GetComponentInChildren<SpellDetector>(true);
         }
 
         public void FinishCast(Vector2 position)

@@ -82,7 +82,7 @@ namespace Cards
 
 		public void SwitchTab(EntityType type)
 		{
-			if (CurrentTab == type) return;
+			if (CurrentTab == type && _currentCards == GetCards(type)) return;
 			CurrentTab = type;
 			_currentCards = GetCards(CurrentTab);
 			maxPage = Mathf.CeilToInt((float)_currentCards.Count / (float)cardViews.Count);
