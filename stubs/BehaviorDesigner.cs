@@ -1,8 +1,11 @@
 // Stand-in for Behavior Designer (BehaviorDesigner.Runtime): a BehaviorTree component holds a tree of
 // tasks as serialized data, so each instance of a prefab gets its own tasks. Once enabled it is ticked
 // every frame from the root: a Selector runs its children until one succeeds or runs, a Sequence until
-// one fails or runs; Disabled tasks are skipped. A task reached gets OnAwake once and OnStart before
-// its first OnUpdate; OnEnd when it ends, or when a tick no longer reaches it while it was running.
+// one fails or runs; Disabled tasks are skipped. A composite that has a running child goes on with it,
+// as Behavior Designer does, unless a conditional abort says otherwise: Self re-checks the composite's
+// own conditionals before its running child, LowerPriority lets a higher branch whose conditionals now
+// pass take over. A task reached gets OnAwake once and OnStart before its first OnUpdate; OnEnd when it
+// ends, or when a tick no longer reaches it while it was running.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,8 +65,20 @@ namespace BehaviorDesigner.Runtime.Tasks
         public void AddChild(Task child, int index) => children.Insert(index, child);
     }
 
+    public enum AbortType
+    {
+        None,
+        Self,
+        LowerPriority,
+        Both
+    }
+
     public abstract class Composite : ParentTask
     {
+        [SerializeField] AbortType abortType;
+        internal int runningChild = -1;
+
+        public AbortType AbortType { get => abortType; set => abortType = value; }
     }
 
     public class Selector : Composite
@@ -108,22 +123,14 @@ namespace BehaviorDesigner.Runtime
             finally
             {
                 foreach (var task in running.Where(t => !reached.Contains(t)).ToArray()) End(task);
+                foreach (var composite in All(rootTask).OfType<Composite>().Where(c => !reached.Contains(c))) composite.runningChild = -1;
             }
         }
 
         TaskStatus Run(Task task)
         {
-            if (task is ParentTask parent)
-            {
-                var selector = task is Selector;
-                foreach (var child in parent.Children.Where(c => !c.Disabled))
-                {
-                    var status = Run(child);
-                    if (status == TaskStatus.Running || status == (selector ? TaskStatus.Success : TaskStatus.Failure)) return status;
-                }
-                return selector ? TaskStatus.Failure : TaskStatus.Success;
-            }
             reached.Add(task);
+            if (task is Composite composite) return Run(composite);
             if (!task.awoken)
             {
                 task.awoken = true;
@@ -138,6 +145,52 @@ namespace BehaviorDesigner.Runtime
             var result = task.OnUpdate();
             if (result != TaskStatus.Running) End(task);
             return result;
+        }
+
+        TaskStatus Run(Composite composite)
+        {
+            var selector = composite is Selector;
+            var children = composite.Children;
+            var start = Math.Max(composite.runningChild, 0);
+            for (var i = 0; i < composite.runningChild; i++)
+            {
+                if (children[i].Disabled) continue;
+                if (selector && children[i] is Composite { AbortType: AbortType.LowerPriority or AbortType.Both } higher && ConditionsPass(higher))
+                {
+                    start = i;
+                    break;
+                }
+                if (!selector && composite.AbortType is AbortType.Self or AbortType.Both && children[i] is Conditional && Run(children[i]) == TaskStatus.Failure)
+                {
+                    composite.runningChild = -1;
+                    return TaskStatus.Failure;
+                }
+            }
+            for (var i = start; i < children.Count; i++)
+            {
+                if (children[i].Disabled) continue;
+                var status = Run(children[i]);
+                if (status == TaskStatus.Running)
+                {
+                    composite.runningChild = i;
+                    return status;
+                }
+                if (status == (selector ? TaskStatus.Success : TaskStatus.Failure))
+                {
+                    composite.runningChild = -1;
+                    return status;
+                }
+            }
+            composite.runningChild = -1;
+            return selector ? TaskStatus.Failure : TaskStatus.Success;
+        }
+
+        /// <summary>Whether a branch's leading conditionals pass now.</summary>
+        bool ConditionsPass(Composite branch)
+        {
+            foreach (var child in branch.Children.Where(c => !c.Disabled).TakeWhile(c => c is Conditional))
+                if (Run(child) == TaskStatus.Failure) return false;
+            return true;
         }
 
         void End(Task task)

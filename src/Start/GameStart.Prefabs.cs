@@ -287,21 +287,22 @@ namespace Cores
             entity.specialBuff = entity.gameObject.AddComponent<T>();
         }
 
-        // The entity tree that every entity prefab carries.
-        private static Task Tree() => Branch(new Selector(), "",
-            Branch(new Sequence(), "", new IsDeath(), new Die()),
-            Branch(new Sequence(), "", new IsStunned(), new Stunned()),
-            Branch(new Sequence(), "", new IsHypnotized(), new UnReachDistanceToSpawnRegion(), new CanMove(), new MoveToSpawnRegion()),
-            Branch(new Sequence(), "Move to Requested Point", new RequestedMoveToPoint(), new CanMove(), new MoveToRequestedPoint()),
-            Branch(new Sequence(), "Cast Skill", new IsCompletedSkillCooldown(), new IsShouldSkillCooldown(), new CastSkill()),
-            Branch(new Sequence(), "Attack", new AllowAttack(), new HasAttackingTarget(), new IsCompletedAttackCooldown(), new Attack_Ref()),
-            Branch(new Sequence(), "Seek", new AllowSeek(), new HasSeekTarget(), new CanMove(), new Seek()),
-            Branch(new Sequence(), "Move to Main Tower", new HasMainTower(), new CanMove(), new MoveToMainTower()),
+        // The entity tree that every entity prefab carries, with the conditional aborts of its branches.
+        private static Task Tree() => Branch(new Selector(), "", AbortType.None,
+            Branch(new Sequence(), "", AbortType.LowerPriority, new IsDeath(), new Die()),
+            Branch(new Sequence(), "", AbortType.Both, new IsStunned(), new Stunned()),
+            Branch(new Sequence(), "", AbortType.Both, new IsHypnotized(), new UnReachDistanceToSpawnRegion(), new CanMove(), new MoveToSpawnRegion()),
+            Branch(new Sequence(), "Move to Requested Point", AbortType.Both, new RequestedMoveToPoint(), new CanMove(), new MoveToRequestedPoint()),
+            Branch(new Sequence(), "Cast Skill", AbortType.LowerPriority, new IsCompletedSkillCooldown(), new IsShouldSkillCooldown(), new CastSkill()),
+            Branch(new Sequence(), "Attack", AbortType.LowerPriority, new AllowAttack(), new HasAttackingTarget(), new IsCompletedAttackCooldown(), new Attack_Ref()),
+            Branch(new Sequence(), "Seek", AbortType.Both, new AllowSeek(), new HasSeekTarget(), new CanMove(), new Seek()),
+            Branch(new Sequence(), "Move to Main Tower", AbortType.Both, new HasMainTower(), new CanMove(), new MoveToMainTower()),
             new Idle());
 
-        private static Task Branch(ParentTask parent, string name, params Task[] children)
+        private static Task Branch(Composite parent, string name, AbortType abort, params Task[] children)
         {
             parent.FriendlyName = name;
+            parent.AbortType = abort;
             parent.Children.AddRange(children);
             return parent;
         }
