@@ -288,16 +288,22 @@ namespace Cysharp.Threading.Tasks
     /// <summary>Boxes an async method's state machine at its first await, so that it resumes in place.</summary>
     internal sealed class StateMachineBox<TStateMachine> where TStateMachine : IAsyncStateMachine
     {
-        internal TStateMachine machine;
-        internal readonly Action moveNext;
+        TStateMachine machine;
 
-        internal StateMachineBox() => moveNext = () => machine.MoveNext();
+        /// <summary>The builder's resume action, made once; the builder holds it before the machine is copied in.</summary>
+        internal static Action Resume(ref Action moveNext, ref TStateMachine stateMachine)
+        {
+            if (moveNext != null) return moveNext;
+            var box = new StateMachineBox<TStateMachine>();
+            moveNext = () => box.machine.MoveNext();
+            box.machine = stateMachine;
+            return moveNext;
+        }
     }
 
     public struct AsyncUniTaskMethodBuilder
     {
         Promise promise;
-        object box;
         Action moveNext;
 
         public static AsyncUniTaskMethodBuilder Create() => default;
@@ -313,24 +319,17 @@ namespace Cysharp.Threading.Tasks
         public void SetException(Exception exception) => (promise ??= new Promise()).SetException(exception);
 
         public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine =>
-            awaiter.OnCompleted(Resume(ref stateMachine));
-
-        public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine =>
-            awaiter.UnsafeOnCompleted(Resume(ref stateMachine));
-
-        Action Resume<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
+            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine
         {
             promise ??= new Promise();
-            if (box == null)
-            {
-                var b = new StateMachineBox<TStateMachine>();
-                box = b;
-                moveNext = b.moveNext;
-                b.machine = stateMachine;
-            }
-            return moveNext;
+            awaiter.OnCompleted(StateMachineBox<TStateMachine>.Resume(ref moveNext, ref stateMachine));
+        }
+
+        public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
+            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine
+        {
+            promise ??= new Promise();
+            awaiter.UnsafeOnCompleted(StateMachineBox<TStateMachine>.Resume(ref moveNext, ref stateMachine));
         }
     }
 
@@ -338,7 +337,6 @@ namespace Cysharp.Threading.Tasks
     {
         Promise<T> promise;
         T result;
-        object box;
         Action moveNext;
 
         public static AsyncUniTaskMethodBuilder<T> Create() => default;
@@ -358,24 +356,17 @@ namespace Cysharp.Threading.Tasks
         public void SetException(Exception exception) => (promise ??= new Promise<T>()).SetException(exception);
 
         public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine =>
-            awaiter.OnCompleted(Resume(ref stateMachine));
-
-        public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine =>
-            awaiter.UnsafeOnCompleted(Resume(ref stateMachine));
-
-        Action Resume<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
+            where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine
         {
             promise ??= new Promise<T>();
-            if (box == null)
-            {
-                var b = new StateMachineBox<TStateMachine>();
-                box = b;
-                moveNext = b.moveNext;
-                b.machine = stateMachine;
-            }
-            return moveNext;
+            awaiter.OnCompleted(StateMachineBox<TStateMachine>.Resume(ref moveNext, ref stateMachine));
+        }
+
+        public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
+            where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine
+        {
+            promise ??= new Promise<T>();
+            awaiter.UnsafeOnCompleted(StateMachineBox<TStateMachine>.Resume(ref moveNext, ref stateMachine));
         }
     }
 }
