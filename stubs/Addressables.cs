@@ -54,22 +54,13 @@ namespace UnityEngine.AddressableAssets
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus
-    {
-        None,
-        Succeeded,
-        Failed
-    }
-
     public readonly struct AsyncOperationHandle<TObject>
     {
         readonly Promise<TObject> promise;
 
         internal AsyncOperationHandle(Promise<TObject> promise) => this.promise = promise;
 
-        public bool IsDone => promise.IsCompleted;
         public TObject Result => promise.Value;
-        public AsyncOperationStatus Status => !IsDone ? AsyncOperationStatus.None : promise.Error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
 
         public UniTask<TObject>.Awaiter GetAwaiter() => new UniTask<TObject>(promise).GetAwaiter();
     }

@@ -72,7 +72,7 @@ namespace Animancer
 
         public AnimationClip Clip => transition.Clip;
         public AnimancerEvent.Sequence Events => transition.Events;
-        public float NormalizedTime => transition.Length > 0 ? time / transition.Length : 1;
+        internal float NormalizedTime => transition.Length > 0 ? time / transition.Length : 1;
         internal bool IsOver => ended;
 
         internal void Advance(float deltaTime, AnimancerComponent owner)

@@ -61,8 +61,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         [SerializeField] List<Task> children = new();
 
         public List<Task> Children => children;
-
-        public void AddChild(Task child, int index) => children.Insert(index, child);
     }
 
     public enum AbortType

@@ -15,8 +15,6 @@ namespace EnhancedUI.EnhancedScroller
 
     public class EnhancedScrollerCellView : MonoBehaviour
     {
-        public int dataIndex;
-        public int cellIndex;
     }
 
     public class EnhancedScroller : MonoBehaviour
@@ -34,14 +32,13 @@ namespace EnhancedUI.EnhancedScroller
             }
         }
 
-        public void ReloadData()
+        void ReloadData()
         {
             foreach (var cell in cells) Destroy(cell.gameObject);
             cells.Clear();
             for (var i = 0; i < (scrollerDelegate?.GetNumberOfCells(this) ?? 0); i++)
             {
                 var cell = scrollerDelegate.GetCellView(this, i, i);
-                cell.dataIndex = cell.cellIndex = i;
                 cell.name = $"Cell {i}";
                 cells.Add(cell);
             }

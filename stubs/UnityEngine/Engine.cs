@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
+        internal static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
@@ -56,7 +56,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Write(message?.ToString() ?? "Null", "", LogType.Log);
-        public static void LogWarning(object message) => Application.Write(message?.ToString(), "", LogType.Warning);
         public static void LogError(object message) => Application.Write(message?.ToString(), "", LogType.Error);
 
         public static void LogException(Exception exception)
@@ -69,9 +68,6 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Escape = 27,
-        Space = 32,
-        Alpha0 = 48,
         Alpha1 = 49,
         Alpha2 = 50,
         Alpha3 = 51,
@@ -148,7 +144,6 @@ namespace UnityEngine
 
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, value); }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
     }
 
     public sealed class AudioClip : Object

@@ -9,12 +9,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum CapsuleDirection2D
-    {
-        Vertical,
-        Horizontal
-    }
-
     public abstract class Collider2D : Behaviour
     {
         [SerializeField] bool m_IsTrigger;
@@ -46,18 +40,14 @@ namespace UnityEngine
     public class CapsuleCollider2D : Collider2D
     {
         [SerializeField] Vector2 m_Size = new(0.5f, 1f);
-        [SerializeField] CapsuleDirection2D m_Direction;
 
         public Vector2 size { get => m_Size; set => m_Size = value; }
-        public CapsuleDirection2D direction { get => m_Direction; set => m_Direction = value; }
 
+        /// <summary>A vertical capsule: a segment with the radius of half its width.</summary>
         internal override Shape WorldShape()
         {
-            var s = new Vector2(size.x * Scale.x, size.y * Scale.y);
-            var vertical = direction == CapsuleDirection2D.Vertical;
-            var radius = (vertical ? s.x : s.y) / 2;
-            var half = Mathf.Max(0, (vertical ? s.y : s.x) / 2 - radius);
-            Vector2 axis = transform.rotation * (vertical ? Vector3.up : new Vector3(1, 0)) * half;
+            var radius = size.x * Scale.x / 2;
+            Vector2 axis = transform.rotation * Vector3.up * Mathf.Max(0, size.y * Scale.y / 2 - radius);
             return Shape.Round(Center + axis, Center - axis, radius);
         }
     }
@@ -76,9 +66,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] points { get => GetPath(0); set => SetPath(0, value); }
-
-        public Vector2[] GetPath(int index) => (Vector2[])m_Paths[index].Clone();
+        public Vector2[] points { set => SetPath(0, value); }
 
         public void SetPath(int index, Vector2[] points) => m_Paths[index] = (Vector2[])points.Clone();
 
@@ -89,8 +77,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public Transform transform => collider ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider;
     }
@@ -101,7 +87,7 @@ namespace UnityEngine
         static Collider2D hovered, pressed;
 
         /// <summary>Hits the non-trigger collider under the origin (a zero direction asks what is there).</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => new() { collider = Under(origin), point = origin };
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => new() { collider = Under(origin) };
 
         static IEnumerable<Collider2D> Live() =>
             Player.components.OfType<Collider2D>().Where(c => c.isActiveAndEnabled).ToArray();
