@@ -84,19 +84,19 @@ namespace Tests
         [Fact]
         public void ANightSpawnsItsWavesAndClearingItGivesTheNextDayWithGold()
         {
-            OpenLevel(1);
-            Place("hero", "hero_prince", -9, 3);
-            Place("tower", "tower_archer", -7, 3);
-            Place("tower", "tower_archer", 7, -2);
+            OpenLevel(2);
+            Place("hero", "hero_prince", -9, -5);
+            Place("tower", "tower_archer", -7, -4);
+            Place("tower", "tower_archer", 1, 6);
             var gold = TDGame.Battle.Gold;
 
             Wait(13);
             Assert.True(TDGame.Battle.IsNight);
             Assert.Equal(3, TDGame.Battle.TotalMonstersThisTurn);
-            var orc = Living("enemy_orc").First();
-            var start = orc.transform.position;
+            var bat = Living("enemy_bat").First();
+            var start = bat.transform.position;
             Wait(1);
-            Assert.True(Vector2.Distance(orc.transform.position, Vector2.zero) < Vector2.Distance(start, Vector2.zero));
+            Assert.True(Vector2.Distance(bat.transform.position, Vector2.zero) < Vector2.Distance(start, Vector2.zero));
 
             for (var i = 0; i < 60 && TDGame.Battle.CurrentDay == 1; i++) Wait(1);
             Assert.Equal(2, TDGame.Battle.CurrentDay);
@@ -104,8 +104,8 @@ namespace Tests
             Assert.Contains("<color=cyan>WIN DAY 1!</color>", Logs);
             Wait(2.1f);
             Assert.True(TDGame.Battle.IsDay);
-            Assert.Equal("2/2", Text("day"));
-            Assert.Equal(gold, TDGame.Battle.Gold);
+            Assert.Equal("2/3", Text("day"));
+            Assert.Equal(gold + 350, TDGame.Battle.Gold);
             NoErrors();
         }
 
