@@ -188,7 +188,7 @@ namespace Cores
             point.AddComponent<PointIndicator>();
             point.AddComponent<SpellDetector>();
             Trigger(point.AddComponent<CircleCollider2D>()).radius = 0.5f;
-            indicator.Set("rangeIndicator", Child("range", indicator.transform).AddComponent<Indicators.RangeIndicator>())
+            indicator.Set("caster", placer.transform).Set("rangeIndicator", Child("range", indicator.transform).AddComponent<Indicators.RangeIndicator>())
                 .Set("pointIndicator", point.GetComponent<PointIndicator>())
                 .Set("lineIndicator", Child("line", indicator.transform).AddComponent<LineIndicator>())
                 .Set("coneIndicator", Child("cone", indicator.transform).AddComponent<LineIndicator>());
