@@ -225,11 +225,10 @@ namespace Tests
         public void PrinceGrowsWithEachNewDay()
         {
             OpenLevel(1);
-            var prince = Place("hero", "hero_prince", -9, 3);
-            Place("tower", "tower_archer", -7, 3);
-            Place("tower", "tower_archer", 7, -2);
+            Defend();
+            var prince = Living("hero_prince")[0];
             Assert.Equal(500, prince.MaxHP);
-            for (var i = 0; i < 60 && TDGame.Battle.CurrentDay == 1; i++) Wait(1);
+            ClearNight(1);
 
             Assert.Equal(550, prince.MaxHP);
             Assert.Equal(new Vector2(40, 50), prince.AttackDamageRange);

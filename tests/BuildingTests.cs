@@ -10,26 +10,13 @@ namespace Tests
 {
     public class BuildingTests : GameTest
     {
-        static void ClearNight(int day)
-        {
-            for (var i = 0; i < 90 && TDGame.Battle.CurrentDay == day; i++) Wait(1);
-            Wait(2.1f);
-        }
-
-        static void Defend()
-        {
-            Place("hero", "hero_prince", -9, 3);
-            Place("tower", "tower_archer", -7, 3);
-            Place("tower", "tower_archer", 7, -2);
-            Place("tower", "tower_archer", 0, 7);
-        }
-
         [Fact]
         public void GoldSpecialAddsBonusGoldAndHealSpecialHealsAfterTheNight()
         {
             OpenLevel(2);
             SetGold(2000);
             Defend();
+            Place("tower", "tower_archer", 0, 7);
             Place("special", "special_gold", 2, 2);
             Place("special", "special_heal", 3, 2);
             var hero = Living("hero_prince")[0];
@@ -39,6 +26,7 @@ namespace Tests
             hero.TakeDamage(300);
             var hp = hero.CurrentHP;
             ClearNight(1);
+            Wait(2.1f);
 
             Assert.True(hero.CurrentHP >= hp + 0.25f * hero.MaxHP - 0.01f);
             Assert.Equal(gold + 850, TDGame.Battle.Gold);

@@ -103,6 +103,19 @@ namespace Tests
             return Living(id).Single(e => Vector2.Distance(e.transform.position, new Vector2(x, y)) < 0.5f);
         }
 
+        /// <summary>A hero and two towers that hold level 1's nights.</summary>
+        protected static void Defend()
+        {
+            Place("hero", "hero_prince", -9, 3);
+            Place("tower", "tower_archer", -7, 3);
+            Place("tower", "tower_archer", 7, -2);
+        }
+
+        protected static void ClearNight(int day)
+        {
+            for (var i = 0; i < 90 && TDGame.Battle.CurrentDay == day; i++) Wait(1);
+        }
+
         protected static void SetGold(int gold) => TDGame.Battle.Gold = gold;
 
         /// <summary>Spawns a monster of the night's kind at x, y, as a wave does.</summary>

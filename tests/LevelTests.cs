@@ -98,7 +98,7 @@ namespace Tests
             Wait(1);
             Assert.True(Vector2.Distance(bat.transform.position, Vector2.zero) < Vector2.Distance(start, Vector2.zero));
 
-            for (var i = 0; i < 60 && TDGame.Battle.CurrentDay == 1; i++) Wait(1);
+            ClearNight(1);
             Assert.Equal(2, TDGame.Battle.CurrentDay);
             Assert.Equal(3, TDGame.Battle.TotalKilledMonstersThisTurn);
             Assert.Contains("<color=cyan>WIN DAY 1!</color>", Logs);
@@ -113,9 +113,7 @@ namespace Tests
         public void ClearingTheLastDayWins()
         {
             OpenLevel(1);
-            Place("hero", "hero_prince", -9, 3);
-            Place("tower", "tower_archer", -7, 3);
-            Place("tower", "tower_archer", 7, -2);
+            Defend();
             for (var i = 0; i < 200 && TDGame.InBattle; i++) Wait(1);
 
             Assert.Contains("<color=yellow>WIN LEVEL!</color>", Logs);

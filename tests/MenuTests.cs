@@ -15,10 +15,8 @@ namespace Tests
         public void ANewDayOffersThreeBlessingsToReRollAndSelect()
         {
             OpenLevel(1);
-            Place("hero", "hero_prince", -9, 3);
-            Place("tower", "tower_archer", -7, 3);
-            Place("tower", "tower_archer", 7, -2);
-            for (var i = 0; i < 60 && TDGame.Battle.CurrentDay == 1; i++) Wait(1);
+            Defend();
+            ClearNight(1);
 
             var first = Offered();
             Assert.Equal(3, first.Distinct().Count());
