@@ -1,6 +1,7 @@
 using System.Linq;
 using Cores;
 using Entities;
+using Spawns;
 using Specials;
 using UnityEngine;
 using UnityEngine.UI;
@@ -123,16 +124,17 @@ namespace Tests
         public void HypnotizeTrapTurnsAMonsterToOurSideAtNight()
         {
             OpenLevel(1);
-            Place("trap", "trap_hypnotize", 8, 8);
-            Wait(13);
-            var orc = Spawn("enemy_orc", 8.5f, 8);
-            orc.ApplyStun(5);
-            for (var i = 0; i < 60 * 10 && !orc.IsHypnotized; i++) Player.Frame();
+            Place("trap", "trap_hypnotize", 10, -4);
+            Wait(15.5f);
+            var archer = Living("enemy_archer").Single();
+            archer.ApplyStun(5);
+            for (var i = 0; i < 60 * 10 && !archer.IsHypnotized; i++) Player.Frame();
 
-            Assert.True(orc.IsHypnotized);
-            Assert.Equal(EntityTeam.Ally, orc.Team);
-            Assert.Contains(orc, TDGame.Battle.Allies);
-            Assert.DoesNotContain(orc, TDGame.Battle.Monsters);
+            Assert.True(archer.IsHypnotized);
+            Assert.Equal(RegionID.cave_02, archer.SpawnRegionID);
+            Assert.Equal(EntityTeam.Ally, archer.Team);
+            Assert.Contains(archer, TDGame.Battle.Allies);
+            Assert.DoesNotContain(archer, TDGame.Battle.Monsters);
             NoErrors();
         }
     }

@@ -53,6 +53,7 @@ namespace Tests
         {
             OpenLevel(1);
             var tower = Place("tower", "tower_archer", 2, -1);
+            var gold = TDGame.Battle.Gold;
             Point(2, -1);
             Press(0);
             Click("move");
@@ -60,6 +61,7 @@ namespace Tests
             Press(0);
             Wait(0.1f);
             Assert.Equal(new Vector2(4, 3), (Vector2)tower.transform.position);
+            Assert.Equal(gold - Constant.MoveCost, TDGame.Battle.Gold);
 
             Point(4, 3);
             Press(0);
@@ -68,6 +70,7 @@ namespace Tests
             Point(-4, 3);
             Press(1);
             Assert.Equal(new Vector2(4, 3), (Vector2)tower.transform.position);
+            Assert.Equal(gold - Constant.MoveCost, TDGame.Battle.Gold);
             NoErrors();
         }
 

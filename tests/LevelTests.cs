@@ -78,6 +78,14 @@ namespace Tests
             var monster = Place("monster", "enemy_orc", 6, 6);
             Assert.True(monster.IsSummoned);
             Assert.Contains(monster, TDGame.Battle.Monsters);
+
+            SetGold(1000);
+            Place("hero", "hero_fire_mage", -3, -2);
+            Place("hero", "hero_fish", 3, -2);
+            Assert.False(Interactable("card_4_use"));
+            Assert.Equal("Reach maximum number of heroes (3/3).", Text("tip_text"));
+            Click("tab_tower");
+            Assert.True(Interactable("card_1_use"));
             NoErrors();
         }
 
@@ -114,6 +122,10 @@ namespace Tests
         {
             OpenLevel(1);
             Defend();
+            var gold = TDGame.Battle.Gold;
+            ClearNight(1);
+            Wait(2.1f);
+            Assert.Equal(gold + 300, TDGame.Battle.Gold);
             for (var i = 0; i < 200 && TDGame.InBattle; i++) Wait(1);
 
             Assert.Contains("<color=yellow>WIN LEVEL!</color>", Logs);

@@ -156,6 +156,7 @@ namespace Cores
                 case EntityType.Hero:
                     Heroes.Add(entity);
                     ScreenBattle.Main.UpdateHeroCount();
+                    CardPanel.Main.RecalculateUsable();
                     break;
                 case EntityType.Minion:
                     Minions.Add(entity);
@@ -302,11 +303,6 @@ namespace Cores
         {
             get
             {
-                if (IsLastDay)
-                {
-                    return 0;
-                }
-
                 return Config.GetDay(CurrentDay).gold + BonusGoldNextDay;
             }
         }

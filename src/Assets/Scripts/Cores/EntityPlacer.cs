@@ -202,6 +202,7 @@ namespace Cores
                     break;
                 case Mode.Move:
                     EntityToMove.Teleport(CurrentPosition);
+                    TDGame.Battle.Gold -= Constant.MoveCost;
                     SelectHandler.Main.SelectedEntity = EntityToMove;
                     break;
                 case Mode.CastSkill:

@@ -85,7 +85,7 @@ namespace Cores
                     for (var j = 0; j < monsters.amount; j++)
                     {
                         await BattleTask.Delay(Random.Range(0.15f, 0.35f));
-                        Spawn(monsters.id, positions[pointIndex]).Forget();
+                        (await Spawn(monsters.id, positions[pointIndex])).SpawnRegionID = i.region;
                         pointIndex++;
                     }
                 }

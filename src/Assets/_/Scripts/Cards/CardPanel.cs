@@ -77,6 +77,11 @@ namespace Cards
 
 		public bool GetGeneralUsableConditionForCardGroup()
 		{
+			if (CurrentTab == EntityType.Hero && TDGame.Battle.ReachMaximumHeroesNumber)
+			{
+				_errorContext = ErrorContext.ReachMaximumNumberOfHeroes;
+				return false;
+			}
 			return true;
 		}
 
