@@ -16,7 +16,6 @@ namespace BehaviorDesigner.Runtime.Tasks
 {
     public enum TaskStatus
     {
-        Inactive,
         Failure,
         Success,
         Running
@@ -28,7 +27,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         [SerializeField] string friendlyName = "";
         [SerializeField] bool disabled;
         protected GameObject gameObject;
-        protected Transform transform;
         internal bool awoken, running;
 
         public string FriendlyName { get => friendlyName; set => friendlyName = value; }
@@ -44,7 +42,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         internal void Bind(GameObject owner)
         {
             gameObject = owner;
-            transform = owner.transform;
         }
     }
 

@@ -11,7 +11,6 @@ namespace DG.Tweening
     public enum Ease
     {
         Unset,
-        Linear,
         OutQuad,
         InOutCirc
     }
@@ -28,14 +27,9 @@ namespace DG.Tweening
         internal float duration, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
-        internal Ease ease;
         internal bool killed, started;
 
-        public void Kill(bool complete = false)
-        {
-            if (complete && !killed) Apply(1);
-            killed = true;
-        }
+        public void Kill(bool complete = false) => killed = true;
 
         internal abstract void Begin();
         internal abstract void Apply(float progress);
@@ -118,11 +112,7 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t.ease = ease;
-            return t;
-        }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {

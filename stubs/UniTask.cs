@@ -14,13 +14,7 @@ namespace Cysharp.Threading.Tasks
 {
     public enum PlayerLoopTiming
     {
-        Initialization,
-        EarlyUpdate,
-        FixedUpdate,
-        PreUpdate,
-        Update,
-        PreLateUpdate,
-        PostLateUpdate
+        Update
     }
 
     /// <summary>The frame's waits: each returns true when it is finished.</summary>

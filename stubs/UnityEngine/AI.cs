@@ -5,8 +5,7 @@ namespace UnityEngine.AI
 {
     public enum NavMeshObstacleShape
     {
-        Capsule,
-        Box
+        Capsule
     }
 
     public class NavMeshObstacle : Behaviour

@@ -32,8 +32,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
-        Warning,
         Log,
         Exception
     }
@@ -67,7 +65,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Alpha1 = 49,
         Alpha2 = 50,
         Alpha3 = 51,
@@ -131,10 +128,8 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        [SerializeField] Sprite m_Sprite;
         [SerializeField] Color m_Color = Color.white;
 
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
     }
 

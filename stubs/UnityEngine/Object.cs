@@ -37,8 +37,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             Cloner.Instantiate(original, parent, true, position, rotation);
 
-        public static AsyncInstantiateOperation<T> InstantiateAsync<T>(T original, Transform parent, Vector3 position, Quaternion rotation) where T : Object =>
-            new() { Result = new[] { Instantiate(original, position, rotation, parent) } };
+        public static AsyncInstantiateOperation<T> InstantiateAsync<T>(T original, Transform parent, Vector3 position, Quaternion rotation) where T : Object
+        {
+            Instantiate(original, position, rotation, parent);
+            return new();
+        }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Player.components.Where(c => !c.destroyed && c.gameObject.activeInHierarchy).OfType<T>().ToArray();
@@ -48,7 +51,6 @@ namespace UnityEngine
 
     public class AsyncInstantiateOperation<T>
     {
-        public T[] Result;
     }
 
     public sealed class GameObject : Object
@@ -57,7 +59,6 @@ namespace UnityEngine
         bool active = true;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
@@ -206,7 +207,7 @@ namespace UnityEngine
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
 
         public Vector3 position
         {

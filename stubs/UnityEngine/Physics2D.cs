@@ -12,10 +12,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         [SerializeField] bool m_IsTrigger;
-        [SerializeField] Vector2 m_Offset;
 
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-        public Vector2 offset { get => m_Offset; set => m_Offset = value; }
 
         internal abstract Shape WorldShape();
 
@@ -24,7 +22,7 @@ namespace UnityEngine
         /// <summary>The point itself when it is inside the collider, else the nearest point of its edge.</summary>
         public Vector2 ClosestPoint(Vector2 position) => WorldShape().Closest(position);
 
-        protected Vector2 Center => transform.TransformPoint(offset);
+        protected Vector2 Center => transform.position;
         protected Vector2 Scale => new(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y));
     }
 
@@ -71,7 +69,7 @@ namespace UnityEngine
         public void SetPath(int index, Vector2[] points) => m_Paths[index] = (Vector2[])points.Clone();
 
         internal override Shape WorldShape() => Shape.Polygon(m_Paths
-            .Select(path => path.Select(p => (Vector2)transform.TransformPoint(offset + p)).ToArray()).ToList());
+            .Select(path => path.Select(p => (Vector2)transform.TransformPoint(p)).ToArray()).ToList());
     }
 
     public struct RaycastHit2D
@@ -189,9 +187,6 @@ namespace UnityEngine
         {
             if (!box.Intersects(o.box)) return false;
             if (paths == null && o.paths == null) return SegmentsDistance(a, b, o.a, o.b) <= r + o.r;
-            if (paths != null && o.paths != null)
-                return paths.SelectMany(p => p).Any(o.Contains) || o.paths.SelectMany(p => p).Any(Contains) ||
-                       Edges.Any(e => o.Edges.Any(f => SegmentsDistance(e.Item1, e.Item2, f.Item1, f.Item2) <= 0));
             var (poly, round) = paths != null ? (this, o) : (o, this);
             return poly.Contains(round.a) || poly.Edges.Any(e => SegmentsDistance(e.Item1, e.Item2, round.a, round.b) <= round.r);
         }

@@ -117,22 +117,13 @@ namespace UnityEngine
         static object Read(JsonElement json, Type t)
         {
             if (t == typeof(string)) return json.GetString();
-            if (t == typeof(bool)) return json.GetBoolean();
             if (t.IsEnum) return json.ValueKind == JsonValueKind.String ? Enum.Parse(t, json.GetString()) : Enum.ToObject(t, json.GetInt32());
             if (t.IsPrimitive) return Convert.ChangeType(json.GetDouble(), t);
-            if (t.IsArray || IsList(t))
+            if (IsList(t))
             {
-                var itemType = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                var items = json.EnumerateArray().Select(e => Read(e, itemType)).ToArray();
-                if (IsList(t))
-                {
-                    var list = (IList)Activator.CreateInstance(t);
-                    foreach (var item in items) list.Add(item);
-                    return list;
-                }
-                var array = Array.CreateInstance(itemType, items.Length);
-                Array.Copy(items, array, items.Length);
-                return array;
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (var item in json.EnumerateArray()) list.Add(Read(item, t.GetGenericArguments()[0]));
+                return list;
             }
             var o = New(t);
             Read(json, o);
@@ -170,7 +161,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<object, object> map)
         {
-            var go = new GameObject(source.name, source.transform is RectTransform) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name, source.transform is RectTransform) { tag = source.tag };
             map[source] = go;
             map[source.transform] = go.transform;
             foreach (var c in source.components.Where(c => c is not Transform))
@@ -194,7 +185,7 @@ namespace UnityEngine
     {
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
-            using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            using var doc = JsonDocument.Parse(json);
             Serializer.Read(doc.RootElement, objectToOverwrite);
         }
     }
