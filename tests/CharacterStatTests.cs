@@ -35,8 +35,7 @@ namespace Tests
             stat.isDirty = true;
             Assert.Equal(40, stat.Value, 3);
 
-            Assert.True(stat.RemoveModifier(percent));
-            Assert.False(stat.RemoveModifier(percent));
+            stat.RemoveModifier(percent);
             Assert.Equal(20, stat.Value, 3);
         }
     }

@@ -155,14 +155,8 @@ namespace Cores
 
             var manager = Child("BlessingManager", parent, rect: true);
             var panel = Child("blessings", manager.transform, active: false, rect: true);
-            var blessings = new List<Blesses.Blessing>
-            {
-                Blessing("Golden Harvest", "More gold at dawn.", 3),
-                Blessing("Iron Walls", "Towers stand firmer.", 2),
-                Blessing("Swift Boots", "Heroes walk faster.", 2),
-                Blessing("Sharp Arrows", "Arrows strike harder.", 4),
-                Blessing("Second Wind", "Heroes heal at dawn.", 3)
-            };
+            // Blessing.ApplyEffect only logs, so the blessings are plain: a name and a cost.
+            var blessings = new[] { 3, 2, 2, 4, 3 }.Select((cost, i) => Blessing($"blessing_{i + 1}", cost)).ToList();
             manager.AddComponent<BlessingManager>().Set("panel", panel)
                 .Set("scroller", Child("bless_scroller", panel.transform, rect: true).AddComponent<EnhancedUI.EnhancedScroller.EnhancedScroller>())
                 .Set("cellPrefab", cell.GetComponent<BlessOption>()).Set("reRollButton", Button("bless_reroll", panel.transform))
@@ -170,11 +164,11 @@ namespace Cores
                 .Set("allBlessings", blessings);
         }
 
-        private static Blesses.Blessing Blessing(string title, string description, int cost)
+        private static Blesses.Blessing Blessing(string title, int cost)
         {
             var blessing = ScriptableObject.CreateInstance<Blesses.Blessing>();
             blessing.name = blessing.blessingName = title;
-            blessing.description = description;
+            blessing.description = "No effect yet.";
             blessing.cost = cost;
             blessing.icon = new Sprite { name = title };
             return blessing;

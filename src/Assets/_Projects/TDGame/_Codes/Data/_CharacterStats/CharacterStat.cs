@@ -59,11 +59,10 @@ namespace Kryz.CharacterStats
             isDirty = true;
         }
 
-        public bool RemoveModifier(StatModifier modifier)
+        public void RemoveModifier(StatModifier modifier)
         {
-            if (!statModifiers.Remove(modifier)) return false;
+            statModifiers.Remove(modifier);
             isDirty = true;
-            return true;
         }
     }
 }
