@@ -163,6 +163,22 @@ namespace Tests
         }
 
         [Fact]
+        public void CrossTowerSpikesFlyNoFurtherThanItsRange()
+        {
+            OpenLevel(1);
+            Place("tower", "tower_cross", -8, -6);
+            var orc = Tough(Spawn("enemy_orc", -6, -4), 800);
+            static Projectiles.Projectile[] Spikes() => Object.FindObjectsOfType<Projectiles.Projectile>().Where(p => p.name == "spike(Clone)").ToArray();
+            for (var i = 0; i < 120 && Spikes().Length == 0; i++) Player.Frame();
+            Assert.NotEmpty(Spikes());
+            orc.TakeDamage(10000);
+            Wait(1.5f);
+
+            Assert.Empty(Spikes());
+            NoErrors();
+        }
+
+        [Fact]
         public void MinionArcherSometimesShootsMoreArrowsThanAttacks()
         {
             OpenLevel(1);

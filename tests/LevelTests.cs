@@ -3,6 +3,7 @@ using Cards;
 using Cores;
 using Entities;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -80,10 +81,24 @@ namespace Tests
             Assert.Contains(monster, TDGame.Battle.Monsters);
 
             SetGold(1000);
-            Place("hero", "hero_fire_mage", -3, -2);
-            Place("hero", "hero_fish", 3, -2);
+            Click("tab_hero");
+            var mages = CardOf("hero_fire_mage").amount;
+            Click("card_2_use");
+            Point(-3, -2);
+            Press(0);
+            // the next card is clicked while the fire mage's spawn is still awaited
+            GameObject.Find("card_3_use").GetComponent<Button>().onClick.Invoke();
+            Wait(0.1f);
+            Point(3, -2);
+            Press(0);
+            Wait(0.1f);
+            Assert.Equal(mages - 1, CardOf("hero_fire_mage").amount);
+            Assert.Single(Living("hero_fish"));
             Assert.False(Interactable("card_4_use"));
             Assert.Equal("Reach maximum number of heroes (3/3).", Text("tip_text"));
+            hero.TakeDamage(10000);
+            Wait(0.1f);
+            Assert.True(Interactable("card_4_use"));
             Click("tab_tower");
             Assert.True(Interactable("card_1_use"));
             NoErrors();

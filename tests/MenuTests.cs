@@ -26,6 +26,11 @@ namespace Tests
             Assert.Equal(gold - 1, TDGame.Battle.Gold);
             Assert.Equal(3, Offered().Distinct().Count());
             Assert.NotEqual(first, Offered());
+            SetGold(0);
+            var kept = Offered();
+            Click("bless_reroll");
+            Assert.Equal(0, TDGame.Battle.Gold);
+            Assert.Equal(kept, Offered());
 
             var chosen = Offered()[1];
             Click("Cell 1/bless_select");

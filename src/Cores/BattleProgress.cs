@@ -199,7 +199,7 @@ namespace Cores
                 case EntityType.Hero:
                     Heroes.Remove(entity);
                     ScreenBattle.Main.UpdateHeroCount();
-
+                    CardPanel.Main.RecalculateUsable();
                     break;
                 case EntityType.Minion:
                     Minions.Remove(entity);

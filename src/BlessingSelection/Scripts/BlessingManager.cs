@@ -43,6 +43,7 @@ namespace Blesses
         private void ReRoll()
         {
             Debug.Log("ReRoll");
+            if (TDGame.Battle.Gold < 1) return;
             TDGame.Battle.Gold -= 1; 
             Roll();
         }

@@ -21,8 +21,9 @@ namespace Specials
 
         private async void RefreshView()
         {
-            var sprite = await Addressables.LoadAssetAsync<Sprite>(_buff.IconKey);
-            image.sprite = sprite;
+            var buff = _buff;
+            var sprite = await Addressables.LoadAssetAsync<Sprite>(buff.IconKey);
+            if (buff == _buff) image.sprite = sprite;
         }
     }
 }

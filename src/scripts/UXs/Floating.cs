@@ -30,5 +30,10 @@ namespace UX
                 self.OnDeath += (_) => tween?.Kill();
             }
         }
+
+        void OnDisable()
+        {
+            tween?.Kill();
+        }
     }
 }

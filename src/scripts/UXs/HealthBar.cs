@@ -49,6 +49,11 @@ namespace UX
             colorImg.color = Self.type == EntityType.Monster ? enemyColor : friendlyColor;
         }
 
+        private void OnDisable()
+        {
+            Self.OnHealthChanged -= OnHealthChanged;
+        }
+
         private void OnHealthChanged(Entity a)
         {
             var size = fillImg.sizeDelta;

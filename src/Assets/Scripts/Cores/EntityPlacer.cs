@@ -193,12 +193,13 @@ namespace Cores
             switch (InMode)
             {
                 case Mode.Place:
-                    if (CardToPlace.type == EntityType.Monster)
-                        await SpawnSystem.Main.Spawn(CardToPlace.id, CurrentPosition, true);
+                    var cardToPlace = CardToPlace;
+                    if (cardToPlace.type == EntityType.Monster)
+                        await SpawnSystem.Main.Spawn(cardToPlace.id, CurrentPosition, true);
                     else
-                        await SpawnSystem.Main.Spawn(CardToPlace.id, CurrentPosition, false);
+                        await SpawnSystem.Main.Spawn(cardToPlace.id, CurrentPosition, false);
 
-                    CardPanel.Main.OnPlace(CardToPlace);
+                    CardPanel.Main.OnPlace(cardToPlace);
                     break;
                 case Mode.Move:
                     EntityToMove.Teleport(CurrentPosition);
@@ -217,7 +218,7 @@ namespace Cores
                     break;
             }
 
-            ClearData();
+            if (!InProgress) ClearData();
         }
 
         private Vector2 CurrentPosition

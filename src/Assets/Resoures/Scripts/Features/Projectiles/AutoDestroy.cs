@@ -15,7 +15,7 @@ namespace Projectiles
         private async UniTask DestroyAfter()
         {
             await UniTask.WaitForSeconds(time);
-            Destroy(gameObject);
+            if (this) Destroy(gameObject);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Projectiles
         {
             if (!Target.IsAlive)
             {
-                gameObject.SetActive(false);
+                ReturnPool();
                 return;
             }
 

@@ -217,8 +217,8 @@ namespace Projectiles
             p.transform.position = shootPoint;
             p.Owner = owner;
             p.Target = target;
-            p.StartShoot();
             p.OnHit = onHit;
+            p.StartShoot();
             return p;
         }
 
@@ -230,8 +230,8 @@ namespace Projectiles
             p.transform.position = shootPoint;
             p.Owner = owner;
             p.Destination = destination;
-            p.StartShoot();
             p.OnHit = onHit;
+            p.StartShoot();
             return p;
         }
 
@@ -243,8 +243,9 @@ namespace Projectiles
             p.transform.position = shootPoint;
             p.Owner = owner;
             p.Direction = direction;
-            p.StartShoot();
+            p.LifeTimeDistance = distance;
             p.OnHit = onHit;
+            p.StartShoot();
             return p;
         }
 

@@ -90,5 +90,10 @@ namespace Projectiles
         {
             TryRemove(deathTarget);
         }
+
+        private void OnDestroy()
+        {
+            targets.ForEach(target => target.OnDeath -= OnTargetDeath);
+        }
     }
 }
