@@ -116,6 +116,7 @@ namespace Tests
             Wait(0.6f);
 
             Assert.InRange(hits.First().damage, 5 * 35, 5 * 45);
+            Assert.Null(GameObject.Find("slash_zone(Clone)"));
             NoErrors();
         }
 

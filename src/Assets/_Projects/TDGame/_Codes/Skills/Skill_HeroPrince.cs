@@ -58,6 +58,7 @@ namespace Abilities
             }
 
             Self.Heal(totalDamageDeal * 0.45f);
+            Destroy(_detector.gameObject);
         }
 
         public static float CalculateAngle(Vector2 fromPosition, Vector2 toPosition)
