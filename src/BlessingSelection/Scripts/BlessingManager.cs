@@ -35,7 +35,7 @@ namespace Blesses
 
         public void StartSelect()
         {
-            rollCostText.SetText($"{1}");
+            rollCostText.SetText($"{Constant.ReRollCost}");
             Show();
             Roll();
         }
@@ -43,8 +43,8 @@ namespace Blesses
         private void ReRoll()
         {
             Debug.Log("ReRoll");
-            if (TDGame.Battle.Gold < 1) return;
-            TDGame.Battle.Gold -= 1; 
+            if (TDGame.Battle.Gold < Constant.ReRollCost) return;
+            TDGame.Battle.Gold -= Constant.ReRollCost; 
             Roll();
         }
  
