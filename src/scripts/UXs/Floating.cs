@@ -27,11 +27,17 @@ namespace UX
 
             if (self)
             {
-                self.OnDeath += (_) => tween?.Kill();
+                self.OnDeath -= OnSelfDeath;
+                self.OnDeath += OnSelfDeath;
             }
         }
 
         void OnDisable()
+        {
+            tween?.Kill();
+        }
+
+        void OnSelfDeath(Entity _)
         {
             tween?.Kill();
         }

@@ -59,7 +59,7 @@ namespace Cores
             get => _selectedEntity;
             set
             {
-                if (EntityPlacer.Main.InProgress) return;
+                if (EntityPlacer.Main.InProgress && value != null) return;
                 if (this._selectedEntity == value) return;
 
                 if (this._selectedEntity != null)

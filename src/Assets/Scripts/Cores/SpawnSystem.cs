@@ -116,7 +116,7 @@ namespace Cores
         {
             foreach (var i in entities.ToArray())
             {
-                Destroy(i.gameObject);
+                Addressables.ReleaseInstance(i.gameObject);
             }
         }
 
