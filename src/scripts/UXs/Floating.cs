@@ -27,7 +27,6 @@ namespace UX
 
             if (self)
             {
-                self.OnDeath -= OnSelfDeath;
                 self.OnDeath += OnSelfDeath;
             }
         }
@@ -35,6 +34,7 @@ namespace UX
         void OnDisable()
         {
             tween?.Kill();
+            if (self) self.OnDeath -= OnSelfDeath;
         }
 
         void OnSelfDeath(Entity _)
