@@ -15,11 +15,11 @@ namespace Abilities
         public bool UseCooldown => MaxCooldown > 0;
         public bool InDuration => CurrentDuration > 0;
 
-        protected Entity df;
+        protected Entity Owner;
 
         void Awake()
         {
-            df = GetComponent<Entity>();
+            Owner = GetComponent<Entity>();
         }
 
         public virtual void OnAwake()

@@ -34,11 +34,11 @@ namespace Abilities
             HPPerStack = card.CustomValue("health_boost");
             AtkPerStack = card.CustomValue("atk_boost");
             TDGame.Battle.OnDay += OnDay;
-            df.OnDeath += OnDeath;
+            Owner.OnDeath += OnDeath;
             hpModifier = new StatModifier(HPBuff, StatModType.Flat);
             attackModifier = new StatModifier(AttackBuff, StatModType.Flat);
-            df.AddModify_MaxHP(hpModifier);
-            df.AddModify_AttackDamage(attackModifier);
+            Owner.AddModify_MaxHP(hpModifier);
+            Owner.AddModify_AttackDamage(attackModifier);
         }
 
         private void OnDeath(Entity entity)
@@ -51,10 +51,10 @@ namespace Abilities
         {
             CurrentStack++;
             hpModifier.Value = HPBuff;
-            df.MaxHP_SetDirty();
+            Owner.MaxHP_SetDirty();
             attackModifier.Value = AttackBuff;
-            df.AttackDamage_SetDirty();
-            Instantiate(vfx, df.model.transform, true).transform.position = df.FootPosition;
+            Owner.AttackDamage_SetDirty();
+            Instantiate(vfx, Owner.model.transform, true).transform.position = Owner.FootPosition;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Cores
 
         public Indicator indicator;
 
-        private static readonly Vector2 RaDao = new Vector2(1000, 1000);
+        private static readonly Vector2 FarAwayPosition = new Vector2(1000, 1000);
 
         [SerializeField] private Color safeColor;
 
@@ -147,7 +147,7 @@ namespace Cores
             previewOld.SetColor(oldColor);
 
             //Set Entity far
-            this.EntityToMove.Teleport(RaDao);
+            this.EntityToMove.Teleport(FarAwayPosition);
 
             UIManager.Main.tipView.Show(UX.TipContext.ChoosePlaceToMove);
             InMode = Mode.Move;

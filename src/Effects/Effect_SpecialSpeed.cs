@@ -28,9 +28,9 @@ namespace Effects {
             if (self.Movable) { self.AddModify_MoveSpeed(MoveSpeedModifier); }
             if (self.Attackable) {
                 self.AddModify_AttackSpeed(AttackSpeedModifier);
-                var StatModifier = new StatModifier(0, StatModType.PercentAdd);
-                AttackSpeedModifiers.Add(self, StatModifier);
-                self.AddModify_AttackSpeed(StatModifier);
+                var modifier = new StatModifier(0, StatModType.PercentAdd);
+                AttackSpeedModifiers.Add(self, modifier);
+                self.AddModify_AttackSpeed(modifier);
 
                 self.OnHealthChanged -= CalculateAttackSpeed;
                 self.OnHealthChanged += CalculateAttackSpeed;
@@ -44,9 +44,9 @@ namespace Effects {
                 self.RemoveModify_AttackSpeed(AttackSpeedModifier);
 
                 self.OnHealthChanged -= CalculateAttackSpeed;
-                var StatModifier = AttackSpeedModifiers[self];
+                var modifier = AttackSpeedModifiers[self];
                 AttackSpeedModifiers.Remove(self);
-                self.RemoveModify_AttackSpeed(StatModifier);
+                self.RemoveModify_AttackSpeed(modifier);
             }
         }
 

@@ -140,7 +140,7 @@ namespace Entities
 		}
 
 		#endregion
-		#region Animationation
+		#region Animation
 
 		public GameObject model;
 		private Transform renderer;

@@ -58,10 +58,10 @@ namespace AI.Actions
                 ProjectileParam.Prefab
             );
             
-            projectile.OnCompleted = OnProjectEnd;
+            projectile.OnCompleted = OnProjectileEnd;
         }
 
-        private void OnProjectEnd()
+        private void OnProjectileEnd()
         {
             Ref.warning.SetActive(false);
             
