@@ -70,7 +70,7 @@ namespace Cores
             await LoadConfig();
             ResetEffectStack();
             TotalDays = Config.days.Count;
-            CurrentDay = 1;
+            CurrentDay = Constant.FirstDay;
             MaxHeroesAmount = Config.MaxHero;
             ScreenBattle.Main.UpdateHeroCount();
             LoadCards();
@@ -391,7 +391,7 @@ namespace Cores
             Abilities.EntityActions.Main.Refresh();
 
             DayCycle.Main.SetTime(DayTime);
-            await BattleTask.Delay(2.0f);
+            await BattleTask.Delay(Constant.SwitchTimeWait);
 
             Gold += GoldThisDay;
 
@@ -406,7 +406,7 @@ namespace Cores
             Abilities.EntityActions.Main.Refresh();
 
             DayCycle.Main.SetTime(DayTime);
-            await BattleTask.Delay(2.0f);
+            await BattleTask.Delay(Constant.SwitchTimeWait);
 
             Specials.ForEach(special => { special.specialBuff.OnEnterNight(); });
             SpawnSystem.Main.StartSpawn(CurrentDay);

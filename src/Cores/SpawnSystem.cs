@@ -77,7 +77,7 @@ namespace Cores
 
             foreach (var i in wave.groups)
             {
-                var spawnAmount = i.monsters.Sum((monsters => monsters.amount));
+                var spawnAmount = i.monsters.Sum(monsters => monsters.amount);
                 var positions = Spawns.SpawnRegion.Regions[i.region].GenPoints(spawnAmount);
                 var pointIndex = 0;
                 foreach (var monsters in i.monsters)

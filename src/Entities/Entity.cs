@@ -95,8 +95,7 @@ namespace Entities
 
 		private bool IsCurrentLikeObstacle { get; set; }
 
-		private async UniTask
-			RefreshLikeObstacle()
+		private async UniTask RefreshLikeObstacle()
 		{
 			if (!IsAlive) return;
 			if (simulator_Agent == null) return;
@@ -347,10 +346,7 @@ namespace Entities
 			{
 				if (_attackingTarget == value) return;
 				
-				var before = _attackingTarget;
-				var after = value;
-
-				_attackingTarget = after;
+				_attackingTarget = value;
 			}
 		}
 		public bool IsAttackCooldown { get; set; }
@@ -501,10 +497,7 @@ namespace Entities
 			get => _moveType;
 			private set
 			{
-				var before = _moveType;
-				var after = value;
-				
-				_moveType = after;
+				_moveType = value;
 			}
 		}
 
@@ -621,12 +614,12 @@ namespace Entities
 
 		private Cards.CardConfig _config;
 
-		private int _cost = -1;
+		private int _cost = UnCalculated;
 		public int Cost
 		{
 			get
 			{
-				if (_cost == -1)
+				if (_cost == UnCalculated)
 				{
 					_cost = Config.cost;
 				}
@@ -634,9 +627,9 @@ namespace Entities
 			}
 		}
 
-		public int RecallReturn => Mathf.FloorToInt(Cost * 0.6f);
+		public int RecallReturn => Mathf.FloorToInt(Cost * Constant.RecallCostFactor);
 		public int RecallMinionsReturn => RecallReturn;
-		public int HealingCost => Mathf.CeilToInt(Cost * HealthLostPercent * 0.65f);
+		public int HealingCost => Mathf.CeilToInt(Cost * HealthLostPercent * Constant.HealingCostFactor);
 		
 		public RegionID SpawnRegionID { get; set; } = RegionID.cave_01;
 
@@ -880,7 +873,7 @@ namespace Entities
 		
 		public float GetStopDistanceToAttack(Entity target)
 		{
-			return Mathf.Max(attackRange.y - target.hitBox.size.x * 1.25f, 0.35f);
+			return Mathf.Max(attackRange.y - target.hitBox.size.x * 1.25f, Constant.DefaultReachedDistance);
 		}
 		
 		public void Look(Entity target)

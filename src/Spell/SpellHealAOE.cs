@@ -19,7 +19,7 @@ namespace Spell
         {
             foreach (var target in _detector.Allies)
             {
-                target.HealPercent(.5f);
+                target.HealPercent(healPercent);
             }
         }
     }

@@ -1,3 +1,4 @@
+using Cores;
 using Entities;
 using UnityEngine;
 
@@ -12,7 +13,7 @@ namespace AI.Actions
 
         protected override float GetReachedDistance()
         {
-            return 0.35f;
+            return Constant.DefaultReachedDistance;
         }
 
         public override void OnStart()
