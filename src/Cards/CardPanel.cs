@@ -90,7 +90,7 @@ namespace Cards
 			if (CurrentTab == type && _currentCards == GetCards(type)) return;
 			CurrentTab = type;
 			_currentCards = GetCards(CurrentTab);
-			maxPage = Mathf.CeilToInt((float)_currentCards.Count / (float)cardViews.Count);
+			maxPage = Mathf.CeilToInt((float)_currentCards.Count / cardViews.Count);
 			foreach (var tabButton in tabButtons)
 			{
 				tabButton.Refresh();

@@ -225,8 +225,7 @@ namespace Cores
         {
             get
             {
-                var position = (Vector2)TDGame.MainCamera.ScreenToWorldPoint(Input.mousePosition) - preview.Offset;
-                return position;
+                return (Vector2)TDGame.MainCamera.ScreenToWorldPoint(Input.mousePosition) - preview.Offset;
             }
         }
 

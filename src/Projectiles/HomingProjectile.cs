@@ -46,7 +46,7 @@ namespace Projectiles
             }
             else if (trajectory == ProjectileTrajectory.Line)
             {
-                var dir = ((Vector3)targetT.position - transform.position).normalized;
+                var dir = (targetT.position - transform.position).normalized;
                 transform.position += dir * (speed * Time.deltaTime);
                 var a = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
                 transform.rotation = Quaternion.Euler(new Vector3(0,0, a + rotationOffset));
